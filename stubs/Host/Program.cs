@@ -34,6 +34,11 @@ for (string line; (line = Console.ReadLine()) != null; )
         case ("wait", _) when w.Length > 1 && int.TryParse(w[1], out var secs): DispatcherTimer.Advance(TimeSpan.FromSeconds(secs)); break;
         default: Console.WriteLine("unknown command or name: " + line); continue;
     }
+    // What the targeted button shows: a text's size, a button image's size and picture.
+    if (target is TextBlock text)
+        Console.WriteLine($"{w[1]}: size {text.FontSize}");
+    if (target is Rectangle rect)
+        Console.WriteLine($"{w[1]}: {rect.Width}x{rect.Height} {((rect.Fill as ImageBrush)?.ImageSource as BitmapImage)?.UriSource}");
     Show();
     if (sound.Plays > plays)
         Console.WriteLine("(click sound)");
