@@ -31,7 +31,7 @@ for (string line; (line = Console.ReadLine()) != null; )
         case ("leave", UIElement e): e.Leave(); break;
         case ("select", ComboBox b) when int.TryParse(arg, out var n) && n >= 0 && n < b.Items.Count: b.Deliver(() => b.SelectedIndex = n); break;
         case ("set", Slider s) when double.TryParse(arg, out var v): s.Deliver(() => s.Value = v); break;
-        case ("wait", _) when w.Length > 1 && int.TryParse(w[1], out var secs): DispatcherTimer.Advance(TimeSpan.FromSeconds(secs)); break;
+        case ("wait", _) when w.Length > 1 && uint.TryParse(w[1], out var secs): DispatcherTimer.Advance(TimeSpan.FromSeconds(secs)); break;
         default: Console.WriteLine("unknown command or name: " + line); continue;
     }
     // What the targeted button shows: a text's size, a button image's size and picture.
