@@ -77,7 +77,6 @@ namespace System.Windows
             var t = p.PropertyType;
             var s = value as string;
             p.SetValue(o, s == null || t == typeof(string) || t == typeof(object) ? value
-                : t.IsEnum ? Enum.Parse(t, s)
                 : t == typeof(Type) ? TypeNamed(s)
                 : t == typeof(Uri) ? new Uri(s, UriKind.RelativeOrAbsolute)
                 : t == typeof(ImageSource) ? new BitmapImage(new Uri(s, UriKind.RelativeOrAbsolute))
