@@ -525,9 +525,10 @@ namespace mines
             (sender as TextBlock).FontSize -= 5;
             
             ginst.IsOpen = false;
-            // Closing help resumes the clock. On the first visit from the start page there is no
-            // game yet, so the clock is stopped again and the setup screen opens instead.
-            clk.Start();
+            // Closing help resumes the clock unless the game has ended. On the first visit from the
+            // start page there is no game yet, so the clock stays stopped and the setup screen opens.
+            if (cflag == 0)
+                clk.Start();
             if (fflag == 0)
             {
                 clk.Stop();

@@ -95,6 +95,11 @@ namespace mines.Tests
             Assert.False(IsOpen("setposition"));
             Wait(2);
             Assert.Equal("00:00:02", Clock);
+            Mine().Click();
+            Find<Rectangle>("helpbtn").Click();
+            Find<TextBlock>("gamestart").Click();
+            Wait(2);
+            Assert.Equal("00:00:02", Clock);
         }
 
         [Fact]
