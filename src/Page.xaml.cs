@@ -64,13 +64,13 @@ namespace mines
             // The hexagon is inscribed in a 40x40 box. The seventh point repeats the first to
             // close the outline.
             ipoint = new Point[7];
-            ipoint[0].X = 40 * 9 / 40; ipoint[0].Y = 0 * 40 / 40;
-            ipoint[1].X = 40 * 0 / 40; ipoint[1].Y = 20 * 40 / 40;
-            ipoint[2].X = 40 * 9 / 40; ipoint[2].Y = 40 * 40 / 40;
-            ipoint[3].X = 40 * 31 / 40; ipoint[3].Y = 40 * 40 / 40;
-            ipoint[4].X = 40 * 40 / 40; ipoint[4].Y = 20 * 40 / 40;
-            ipoint[5].X = 40 * 31 / 40; ipoint[5].Y = 0 * 40 / 40;
-            ipoint[6].X = 40 * 9 / 40; ipoint[6].Y = 0 * 40 / 40;
+            ipoint[0].X = 9; ipoint[0].Y = 0;
+            ipoint[1].X = 0; ipoint[1].Y = 20;
+            ipoint[2].X = 9; ipoint[2].Y = 40;
+            ipoint[3].X = 31; ipoint[3].Y = 40;
+            ipoint[4].X = 40; ipoint[4].Y = 20;
+            ipoint[5].X = 31; ipoint[5].Y = 0;
+            ipoint[6].X = 9; ipoint[6].Y = 0;
             for (i = 0; i < tr; i++)
             {
                 irect[i] = new Button();
@@ -79,8 +79,8 @@ namespace mines
                 irect[i].Foreground = new SolidColorBrush(Colors.Black);
                 rect[i] = new Polygon();
                 rect[i].Fill = img;
-                rect[i].Height = 40 * 40 / 40;
-                rect[i].Width = 40 * 40 / 40;
+                rect[i].Height = 40;
+                rect[i].Width = 40;
                 rect[i].Points.Add(ipoint[0]);
                 rect[i].Points.Add(ipoint[1]);
                 rect[i].Points.Add(ipoint[2]);
