@@ -396,19 +396,19 @@ namespace mines
 				    irect[cnt].Visibility=System.Windows.Visibility.Visible;
 				    rect[cnt].Visibility=System.Windows.Visibility.Visible;		
 				    rect[cnt].Fill =img;
-				    irect[cnt].SetValue(Canvas.LeftProperty,j*31*1.0+bleft);
-				    rect[cnt].SetValue(Canvas.LeftProperty,j*31*1.0+bleft);
+				    irect[cnt].SetValue(Canvas.LeftProperty,j*31+bleft);
+				    rect[cnt].SetValue(Canvas.LeftProperty,j*31+bleft);
 				    // Odd columns are shifted down by half a tile height (20) to form the
 				    // honeycomb.
 				    if (j % 2==1)
 				    {
-					    irect[cnt].SetValue(Canvas.TopProperty, i*40*1.0+btop+20);
-					    rect[cnt].SetValue (Canvas.TopProperty,i*40*1.0+btop+20);
+					    irect[cnt].SetValue(Canvas.TopProperty, i*40+btop+20);
+					    rect[cnt].SetValue (Canvas.TopProperty,i*40+btop+20);
 				    }
 				    else
 				    {
-					    irect[cnt].SetValue(Canvas.TopProperty,i*40*1.0+btop);
-					    rect[cnt].SetValue (Canvas.TopProperty,i*40*1.0+btop);
+					    irect[cnt].SetValue(Canvas.TopProperty,i*40+btop);
+					    rect[cnt].SetValue (Canvas.TopProperty,i*40+btop);
 				    }				
 				    cnt++;
 			    }
